@@ -1,0 +1,12 @@
+namespace Ereignisse
+{
+  internal class WertGeaendertHandler
+  {
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public WertGeaendertHandler ()
+    {
+    }
+  }
+}
