@@ -10,22 +10,17 @@ namespace ECTBridge
 {
   internal static partial class Module1
   {
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sbyte* CStringText(ATL.ix* p0);
+    internal static unsafe sbyte* CStringText(ATL.ix* p0) => NativerHost.CStringText(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int BasisOnNewDocument(CEasyCashDoc* p0);
+    internal static unsafe int BasisOnNewDocument(CEasyCashDoc* p0) => NativerHost.OnNewDocument(p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void BasisSerialize(CEasyCashDoc* p0, CArchive* p1);
+    internal static unsafe void BasisSerialize(CEasyCashDoc* p0, CArchive* p1) => NativerHost.Serialize(p0, p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int BasisOnSaveDocument(CEasyCashDoc* p0, sbyte* p1);
+    internal static unsafe int BasisOnSaveDocument(CEasyCashDoc* p0, sbyte* p1) => NativerHost.OnSaveDocument(p0, p1);
 
     internal static unsafe string StringAusCString(ATL.eq* cs) => new string(Module1.CStringText((ATL.ix*) cs));
 
