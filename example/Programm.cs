@@ -23,14 +23,30 @@ internal static unsafe class Programm
         NativerHost.OnOpenDocument((CEasyCashDoc*) dokument, (sbyte*) pfad);
       else
         Module1.OnNewDocument(dokument);
-      JournalAnsicht journal = JournalEmbed.Einbetten(Module1.GetEngine(dokument));
+      JournalAnsicht journal = NativeBridge.BetteJournalEin(dokument, null);
       journal.Zeige(Console.Out);
       string zeile;
       while ((zeile = Console.ReadLine()) != null && zeile.Trim() != "ende")
       {
         string[] w = zeile.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        int n = 0;
+        bool zeileOk = w.Length == 2 && int.TryParse(w[1], out n) && n >= 1 && n <= journal.Zeilen.Count;
         switch (w.Length == 0 ? "" : w[0])
         {
+          case "bearbeiten" when zeileOk:
+            journal.Bearbeiten(n);
+            break;
+          case "kopieren" when zeileOk:
+            journal.Kopieren(n);
+            break;
+          case "kopieren-neu" when zeileOk:
+            journal.KopierenMitNeuerBelegnummer(n);
+            break;
+          case "bearbeiten":
+          case "kopieren":
+          case "kopieren-neu":
+            Console.WriteLine("Keine Zeile: " + zeile);
+            break;
           case "journal":
             journal.Zeige(Console.Out);
             break;

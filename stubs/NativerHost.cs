@@ -192,6 +192,40 @@ internal static unsafe class NativerHost
     }
   }
 
+  /// <summary>
+  /// The host's booking dialog on the console: each field with its value, where an empty answer
+  /// keeps it and one that does not parse is asked again, then OK or cancel. Edits the booking
+  /// only on OK and returns 1 then, else 0; the end of input cancels.
+  /// </summary>
+  internal static int BuchungsDialog(CBuchung* buchung, HWND__* fenster)
+  {
+    byte* entwurf = (byte*) Allokiere(sizeof(CBuchung));
+    Buffer.MemoryCopy(buchung, entwurf, sizeof(CBuchung), sizeof(CBuchung));
+    for (int i = 0; i < Buchungsfelder.Length; ++i)
+    {
+      var feld = Buchungsfelder[i];
+      Console.Write(feld.Name + " [" + Lies(entwurf, feld.Offset, feld.Art) + "]: ");
+      string antwort = Console.ReadLine();
+      if (antwort == null)
+        return 0;
+      try
+      {
+        if (antwort.Length > 0)
+          Schreibe(entwurf, feld.Offset, feld.Art, antwort);
+      }
+      catch (Exception e) when (e is FormatException || e is OverflowException)
+      {
+        Console.WriteLine("Ungültig: " + antwort);
+        --i;
+      }
+    }
+    Console.Write("Übernehmen (j/n)? ");
+    if (Console.ReadLine()?.Trim() != "j")
+      return 0;
+    Buffer.MemoryCopy(entwurf, buchung, sizeof(CBuchung), sizeof(CBuchung));
+    return 1;
+  }
+
   private static string Lies(byte* p, int offset, char art)
   {
     if (art == 'i')

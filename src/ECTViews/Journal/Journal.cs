@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -6,7 +7,8 @@ using ECTEngine;
 namespace ECTViews.Journal
 {
   /// <summary>
-  /// Shows the bookings of one engine document as they stood at its last refresh.
+  /// Shows the bookings of one engine document as they stood at its last refresh, and raises the
+  /// requests for the booking of one row, numbered from 1.
   /// </summary>
   public class JournalAnsicht
   {
@@ -15,6 +17,18 @@ namespace ECTViews.Journal
     public BuchungsDocument Dokument { get; }
 
     public List<Buchung> Zeilen { get; private set; } = new List<Buchung>();
+
+    public event Action<Buchung> BuchungBearbeiten;
+
+    public event Action<Buchung> BuchungKopieren;
+
+    public event Action<Buchung> BuchungKopierenMitNeuerBelegnummer;
+
+    public void Bearbeiten(int zeile) => this.BuchungBearbeiten?.Invoke(this.Zeilen[zeile - 1]);
+
+    public void Kopieren(int zeile) => this.BuchungKopieren?.Invoke(this.Zeilen[zeile - 1]);
+
+    public void KopierenMitNeuerBelegnummer(int zeile) => this.BuchungKopierenMitNeuerBelegnummer?.Invoke(this.Zeilen[zeile - 1]);
 
     public void Aktualisiere() => this.Zeilen = new List<Buchung>(this.Dokument.Buchungen);
 
