@@ -42,6 +42,25 @@ internal static unsafe class Programm
           case "kopieren-neu" when zeileOk:
             journal.KopierenMitNeuerBelegnummer(n);
             break;
+          case "einstellung" when w.Length == 2 || w.Length == 3 && int.TryParse(w[2], out n):
+          case "schalter" when w.Length == 2 || w.Length == 3 && int.TryParse(w[2], out n):
+            fixed (byte* name = Encoding.UTF8.GetBytes(w[1] + "\0"))
+            {
+              bool schalter = w[0] == "schalter";
+              if (w.Length == 3 && schalter)
+                Module1.ECT_SpeichereEinstellungBool((sbyte*) name, n);
+              else if (w.Length == 3)
+                Module1.ECT_SpeichereEinstellungInt((sbyte*) name, n);
+              Console.WriteLine(w[1] + " = " + (schalter ? Module1.ECT_HoleEinstellungBool((sbyte*) name, 0) : Module1.ECT_HoleEinstellungInt((sbyte*) name, 0)));
+            }
+            break;
+          case "konten":
+            Console.WriteLine($"Einnahmen: {Module1.ECT_AnzahlEinnahmenKonten()}, Ausgaben: {Module1.ECT_AnzahlAusgabenKonten()}, Betriebe: {Module1.ECT_AnzahlBetriebe()}, Bestandskonten: {Module1.ECT_AnzahlBestandskonten()}");
+            break;
+          case "saldo" when w.Length == 3 && int.TryParse(w[1], out n) && int.TryParse(w[2], out int jahr):
+            int cent;
+            Console.WriteLine(Module1.ECT_HoleBestandskontoSaldo(n, jahr, &cent) == 1 ? "Saldo: " + cent + " Cent" : "Kein Saldo für Konto " + n + " im Jahr " + jahr);
+            break;
           case "bearbeiten":
           case "kopieren":
           case "kopieren-neu":
