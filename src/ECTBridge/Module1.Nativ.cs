@@ -6,24 +6,24 @@ namespace ECTBridge
 {
   internal static partial class Module1
   {
-    internal static unsafe void aqj(ATL.CTime* b, int jahr, int monat, int tag, int stunde, int minute, int sekunde, int sommerzeit)
+    internal static unsafe void KonstruiereCTime(ATL.CTime* b, int jahr, int monat, int tag, int stunde, int minute, int sekunde, int sommerzeit)
     {
       NativerHost.KonstruiereCTime(b, jahr, monat, tag, stunde, minute, sekunde, sommerzeit);
     }
 
-    internal static unsafe DateTime atv(ATL.CTime* b) => new DateTime(1970, 1, 1).AddSeconds(NativerHost.GetTime(b));
+    internal static unsafe DateTime ZuDateTime(ATL.CTime* b) => new DateTime(1970, 1, 1).AddSeconds(NativerHost.GetTime(b));
 
     /// <summary>
     /// A native booking without a Uuid gets the new booking's Uuid written back, so it keeps it
     /// across engine rebuilds.
     /// </summary>
-    internal static unsafe Buchung aul(CBuchung* pNative, Buchungsart art)
+    internal static unsafe Buchung ZuManaged(CBuchung* pNative, Buchungsart art)
     {
       Buchung buchung = new Buchung();
       buchung.Art = art;
       buchung.BruttoBetrag = Betrag.AusCent(*(int*) ((nint) pNative + 4), *(int*) ((nint) pNative + 8));
       buchung.Beschreibung = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 12));
-      buchung.Datum = Module1.atv((ATL.CTime*) ((nint) pNative + 16));
+      buchung.Datum = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 16));
       buchung.Konto = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 24));
       buchung.Belegnummer = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 28));
       buchung.Erweiterungen = ErweiterungStore.AusPipeFormat(Module1.StringAusCString((ATL.eq*) ((nint) pNative + 32)));
@@ -37,7 +37,7 @@ namespace ECTBridge
       return buchung;
     }
 
-    internal static unsafe CBuchung* aum(Buchung b)
+    internal static unsafe CBuchung* ZuNativ(Buchung b)
     {
       CBuchung* pNative = (CBuchung*) NativerHost.Allokiere(52);
       *(int*) ((nint) pNative + 4) = (int) b.BruttoBetrag.InCent;
@@ -56,7 +56,7 @@ namespace ECTBridge
     /// <summary>
     /// The reverse of ZuManaged.
     /// </summary>
-    internal static unsafe CDauerbuchung* aum(Dauerbuchung b)
+    internal static unsafe CDauerbuchung* ZuNativ(Dauerbuchung b)
     {
       CDauerbuchung* pNative = (CDauerbuchung*) NativerHost.Allokiere(76);
       *(int*) ((nint) pNative + 4) = (int) b.BruttoBetrag.InCent;
@@ -81,7 +81,7 @@ namespace ECTBridge
     /// lists split by Art, the recurring bookings and the fields that UebernehmeInEngine reads. The
     /// old native nodes are left to the host. The pointer map is rebuilt for the new nodes.
     /// </summary>
-    internal static unsafe void azx(CEasyCashDocBridge* b)
+    internal static unsafe void UebernehmeAusEngine(CEasyCashDocBridge* b)
     {
       EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
       BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((sr*) host);

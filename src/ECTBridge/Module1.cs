@@ -36,7 +36,7 @@ namespace ECTBridge
       int day = dt.Day;
       int month = dt.Month;
       int year = dt.Year;
-      Module1.aqj(b, year, month, day, hour, minute, second, -1);
+      Module1.KonstruiereCTime(b, year, month, day, hour, minute, second, -1);
       return b;
     }
 
@@ -54,12 +54,12 @@ namespace ECTBridge
       string str = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 12)));
       dauerbuchung.Beschreibung = str;
       dauerbuchung.Intervall = (Intervall) (*(int*) ((nint) pNative + 20));
-      DateTime dateTime1 = Module1.atv((ATL.CTime*) ((nint) pNative + 24));
+      DateTime dateTime1 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 24));
       dauerbuchung.VonDatum = dateTime1;
-      DateTime dateTime2 = Module1.atv((ATL.CTime*) ((nint) pNative + 32));
+      DateTime dateTime2 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 32));
       dauerbuchung.BisDatum = dateTime2;
       dauerbuchung.Buchungstag = *(int*) ((nint) pNative + 40);
-      DateTime dateTime3 = Module1.atv((ATL.CTime*) ((nint) pNative + 44));
+      DateTime dateTime3 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 44));
       dauerbuchung.AusgefuehrtBis = dateTime3;
       string str1 = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 52)));
       dauerbuchung.Konto = str1;
@@ -83,7 +83,7 @@ namespace ECTBridge
         return;
       do
       {
-        ziel.Add(Module1.aul(buchung, art));
+        ziel.Add(Module1.ZuManaged(buchung, art));
         // The next link sits at offset 36 and is read as a 32-bit int, matching a 32-bit process
         // layout. The walk ends at a null link.
         buchung = (CBuchung*) *(int*) ((nint) buchung + 36);
@@ -116,7 +116,7 @@ namespace ECTBridge
       {
         while (enumerator.MoveNext())
         {
-          CBuchung* target = Module1.aum(enumerator.Current);
+          CBuchung* target = Module1.ZuNativ(enumerator.Current);
           if (cbuchungPtr1 == null)
           {
             cbuchungPtr1 = target;
@@ -141,7 +141,7 @@ namespace ECTBridge
       {
         do
         {
-          CDauerbuchung* target2 = Module1.aum(enumerator.Current);
+          CDauerbuchung* target2 = Module1.ZuNativ(enumerator.Current);
           if (target1 == null)
           {
             target1 = target2;
@@ -186,14 +186,14 @@ namespace ECTBridge
     }
 
     /// <summary>
-    /// Bit 0 of the archive mode flags is the MFC load flag. When storing, azx runs before the base
+    /// Bit 0 of the archive mode flags is the MFC load flag. When storing, UebernehmeAusEngine runs before the base
     /// class writes the native data. When loading, the engine is rebuilt only after the base class
     /// has filled the native fields it reads.
     /// </summary>
     internal static unsafe void Serialize(CEasyCashDocBridge* b, CArchive* ar)
     {
       if ((*(int*) ((nint) ar + 24) & 1) == 0)
-        Module1.azx(b);
+        Module1.UebernehmeAusEngine(b);
       Module1.BasisSerialize((CEasyCashDoc*) b, ar);
       if ((*(int*) ((nint) ar + 24) & 1) == 0)
         return;
@@ -238,7 +238,7 @@ namespace ECTBridge
       {
         do
         {
-          Buchung nativeInfo = Module1.aul(buchung1, Buchungsart.Einnahme);
+          Buchung nativeInfo = Module1.ZuManaged(buchung1, Buchungsart.Einnahme);
           buchungsDocument.Buchungen.Add(nativeInfo);
           Module1.Zuordne(host, buchung1, nativeInfo);
           buchung1 = (CBuchung*) *(int*) ((nint) buchung1 + 36);
@@ -250,7 +250,7 @@ namespace ECTBridge
       {
         do
         {
-          Buchung nativeInfo = Module1.aul(buchung2, Buchungsart.Ausgabe);
+          Buchung nativeInfo = Module1.ZuManaged(buchung2, Buchungsart.Ausgabe);
           buchungsDocument.Buchungen.Add(nativeInfo);
           Module1.Zuordne(host, buchung2, nativeInfo);
           buchung2 = (CBuchung*) *(int*) ((nint) buchung2 + 36);
@@ -272,7 +272,7 @@ namespace ECTBridge
       buchungsDocument.GlobaleAfaGenauigkeit = (AfaGenauigkeit) (*(int*) ((nint) b + 252));
       buchungsDocument.DokumentVersion = *(int*) ((nint) b + 260);
       buchungsDocument.BackupNachfrageIntervallTage = *(int*) ((nint) b + 80440);
-      DateTime dateTime = Module1.atv((ATL.CTime*) ((nint) b + 80444));
+      DateTime dateTime = Module1.ZuDateTime((ATL.CTime*) ((nint) b + 80444));
       buchungsDocument.BackupNachfrageTermin = dateTime;
       string str3 = new string(Module1.CStringText((ATL.ix*) ((nint) b + 256)));
       buchungsDocument.Erweiterungen = ErweiterungStore.AusPipeFormat(str3);

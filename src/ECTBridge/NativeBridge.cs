@@ -15,7 +15,7 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe void DokumentGeaendert(CEasyCashDocBridge* pBridge)
     {
-      Module1.azx(pBridge);
+      Module1.UebernehmeAusEngine(pBridge);
       NativerHost.SetzeGeaendert((CEasyCashDoc*) pBridge, 1);
     }
 
