@@ -1,21 +1,21 @@
 // Stand-in for the native host program: its types as the bridge sees them. The bridge reads and
-// writes their fields through raw offsets (../shared/DESIGN.md, "Native layout"), so only the
-// sizes are given here.
+// writes their fields through raw offsets, so only the sizes are given here.
 using System.Runtime.InteropServices;
 
 namespace ATL
 {
   /// <summary>
   /// A CString field: a 4-byte slot that holds a pointer to NUL-terminated UTF-8 text, or zero for
-  /// the empty string. ix and eq are the same CString, seen through two headers.
+  /// the empty string. CStringT is the CString that fields are declared as; its text is read
+  /// through the CSimpleStringT base it starts with.
   /// </summary>
   [StructLayout(LayoutKind.Sequential, Size = 4)]
-  internal struct ix
+  internal struct CSimpleStringT
   {
   }
 
   [StructLayout(LayoutKind.Sequential, Size = 4)]
-  internal struct eq
+  internal struct CStringT
   {
   }
 

@@ -1,6 +1,6 @@
 // Stand-in for the native host program: memory, CString, CTime, CArchive, the document base
-// class and the booking dialog that the bridge calls. Not the host itself; see
-// ../shared/DESIGN.md for the layout and the text format of the document files.
+// class and the booking dialog that the bridge calls. Not the host itself; the README gives the
+// text format of the document files.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -69,9 +69,9 @@ internal static unsafe class NativerHost
     return block;
   }
 
-  internal static sbyte* CStringText(ATL.ix* p) => *(int*) p == 0 ? Leer : (sbyte*) *(int*) p;
+  internal static sbyte* CStringText(ATL.CSimpleStringT* p) => *(int*) p == 0 ? Leer : (sbyte*) *(int*) p;
 
-  internal static void SetzeCString(ATL.eq* p, string text)
+  internal static void SetzeCString(ATL.CStringT* p, string text)
   {
     byte[] bytes = Encoding.UTF8.GetBytes(text ?? "");
     byte* ziel = (byte*) Allokiere(bytes.Length + 1);
@@ -104,7 +104,7 @@ internal static unsafe class NativerHost
     foreach (int nummer in new[] { 232, 236, 264, 268 })
       *(int*) (doc + nummer) = 1;
     *(int*) (doc + 240) = DateTime.Now.Year;
-    SetzeCString((ATL.eq*) (doc + 244), "EUR");
+    SetzeCString((ATL.CStringT*) (doc + 244), "EUR");
     return 1;
   }
 
@@ -131,7 +131,7 @@ internal static unsafe class NativerHost
   private static void Module1Serialize(CEasyCashDoc* d, sbyte* pfad, int modus)
   {
     CArchive* ar = (CArchive*) Allokiere(sizeof(CArchive));
-    SetzeCString((ATL.eq*) ar, new string(pfad));
+    SetzeCString((ATL.CStringT*) ar, new string(pfad));
     *(int*) ((byte*) ar + 24) = modus;
     ECTBridge.Module1.Serialize((CEasyCashDocBridge*) d, ar);
   }
@@ -143,7 +143,7 @@ internal static unsafe class NativerHost
   internal static void Serialize(CEasyCashDoc* d, CArchive* ar)
   {
     byte* doc = (byte*) d;
-    string pfad = new string(CStringText((ATL.ix*) ar));
+    string pfad = new string(CStringText((ATL.CSimpleStringT*) ar));
     if ((*(int*) ((byte*) ar + 24) & 1) == 0)
     {
       List<string> zeilen = new List<string>();
@@ -231,7 +231,7 @@ internal static unsafe class NativerHost
     if (art == 'i')
       return (*(int*) (p + offset)).ToString(CultureInfo.InvariantCulture);
     if (art == 's')
-      return new string(CStringText((ATL.ix*) (p + offset)));
+      return new string(CStringText((ATL.CSimpleStringT*) (p + offset)));
     return Epoche.AddSeconds(*(long*) (p + offset)).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
   }
 
@@ -241,7 +241,7 @@ internal static unsafe class NativerHost
   private static void Schreibe(byte* p, int offset, char art, string text)
   {
     if (art == 's')
-      SetzeCString((ATL.eq*) (p + offset), text);
+      SetzeCString((ATL.CStringT*) (p + offset), text);
     else if (art == 'i')
       *(int*) (p + offset) = text.Length == 0 ? 0 : int.Parse(text, CultureInfo.InvariantCulture);
     else

@@ -22,16 +22,16 @@ namespace ECTBridge
       Buchung buchung = new Buchung();
       buchung.Art = art;
       buchung.BruttoBetrag = Betrag.AusCent(*(int*) ((nint) pNative + 4), *(int*) ((nint) pNative + 8));
-      buchung.Beschreibung = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 12));
+      buchung.Beschreibung = Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 12));
       buchung.Datum = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 16));
-      buchung.Konto = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 24));
-      buchung.Belegnummer = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 28));
-      buchung.Erweiterungen = ErweiterungStore.AusPipeFormat(Module1.StringAusCString((ATL.eq*) ((nint) pNative + 32)));
-      buchung.Bestandskonto = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 40));
-      buchung.Betrieb = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 44));
-      string uuid = Module1.StringAusCString((ATL.eq*) ((nint) pNative + 48));
+      buchung.Konto = Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 24));
+      buchung.Belegnummer = Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 28));
+      buchung.Erweiterungen = ErweiterungStore.AusPipeFormat(Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 32)));
+      buchung.Bestandskonto = Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 40));
+      buchung.Betrieb = Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 44));
+      string uuid = Module1.StringAusCString((ATL.CStringT*) ((nint) pNative + 48));
       if (uuid.Length == 0)
-        NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 48), buchung.Uuid.ToString());
+        NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 48), buchung.Uuid.ToString());
       else
         buchung.Uuid = new Guid(uuid);
       return buchung;
@@ -42,14 +42,14 @@ namespace ECTBridge
       CBuchung* pNative = (CBuchung*) NativerHost.Allokiere(52);
       *(int*) ((nint) pNative + 4) = (int) b.BruttoBetrag.InCent;
       *(int*) ((nint) pNative + 8) = b.BruttoBetrag.MwStSatz;
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 12), b.Beschreibung);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 12), b.Beschreibung);
       Module1.ZuCTime((ATL.CTime*) ((nint) pNative + 16), b.Datum);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 24), b.Konto);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 28), b.Belegnummer);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 32), b.Erweiterungen.ZuPipeFormat());
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 40), b.Bestandskonto);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 44), b.Betrieb);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 48), b.Uuid.ToString());
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 24), b.Konto);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 28), b.Belegnummer);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 32), b.Erweiterungen.ZuPipeFormat());
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 40), b.Bestandskonto);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 44), b.Betrieb);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 48), b.Uuid.ToString());
       return pNative;
     }
 
@@ -61,18 +61,18 @@ namespace ECTBridge
       CDauerbuchung* pNative = (CDauerbuchung*) NativerHost.Allokiere(76);
       *(int*) ((nint) pNative + 4) = (int) b.BruttoBetrag.InCent;
       *(int*) ((nint) pNative + 8) = b.BruttoBetrag.MwStSatz;
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 12), b.Beschreibung);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 12), b.Beschreibung);
       *(int*) ((nint) pNative + 16) = (int) b.Art;
       *(int*) ((nint) pNative + 20) = (int) b.Intervall;
       Module1.ZuCTime((ATL.CTime*) ((nint) pNative + 24), b.VonDatum);
       Module1.ZuCTime((ATL.CTime*) ((nint) pNative + 32), b.BisDatum);
       *(int*) ((nint) pNative + 40) = b.Buchungstag;
       Module1.ZuCTime((ATL.CTime*) ((nint) pNative + 44), b.AusgefuehrtBis);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 52), b.Konto);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 60), b.Belegnummer);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 64), b.Erweiterungen.ZuPipeFormat());
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 68), b.Bestandskonto);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) pNative + 72), b.Betrieb);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 52), b.Konto);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 60), b.Belegnummer);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 64), b.Erweiterungen.ZuPipeFormat());
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 68), b.Bestandskonto);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 72), b.Betrieb);
       return pNative;
     }
 
@@ -104,13 +104,13 @@ namespace ECTBridge
       *(int*) ((nint) b + 264) = buchungsDocument.LaufendeBelegnrBank;
       *(int*) ((nint) b + 268) = buchungsDocument.LaufendeBelegnrKasse;
       *(int*) ((nint) b + 240) = buchungsDocument.Jahr;
-      NativerHost.SetzeCString((ATL.eq*) ((nint) b + 244), buchungsDocument.Waehrung);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) b + 248), buchungsDocument.UrspruenglicheWaehrung);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) b + 244), buchungsDocument.Waehrung);
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) b + 248), buchungsDocument.UrspruenglicheWaehrung);
       *(int*) ((nint) b + 252) = (int) buchungsDocument.GlobaleAfaGenauigkeit;
       *(int*) ((nint) b + 260) = buchungsDocument.DokumentVersion;
       *(int*) ((nint) b + 80440) = buchungsDocument.BackupNachfrageIntervallTage;
       Module1.ZuCTime((ATL.CTime*) ((nint) b + 80444), buchungsDocument.BackupNachfrageTermin);
-      NativerHost.SetzeCString((ATL.eq*) ((nint) b + 256), buchungsDocument.Erweiterungen.ZuPipeFormat());
+      NativerHost.SetzeCString((ATL.CStringT*) ((nint) b + 256), buchungsDocument.Erweiterungen.ZuPipeFormat());
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace ECTBridge
   internal static partial class Module1
   {
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe sbyte* CStringText(ATL.ix* p0) => NativerHost.CStringText(p0);
+    internal static unsafe sbyte* CStringText(ATL.CSimpleStringT* p0) => NativerHost.CStringText(p0);
 
     [SuppressUnmanagedCodeSecurity]
     internal static unsafe int BasisOnNewDocument(CEasyCashDoc* p0) => NativerHost.OnNewDocument(p0);
@@ -22,7 +22,7 @@ namespace ECTBridge
     [SuppressUnmanagedCodeSecurity]
     internal static unsafe int BasisOnSaveDocument(CEasyCashDoc* p0, sbyte* p1) => NativerHost.OnSaveDocument(p0, p1);
 
-    internal static unsafe string StringAusCString(ATL.eq* cs) => new string(Module1.CStringText((ATL.ix*) cs));
+    internal static unsafe string StringAusCString(ATL.CStringT* cs) => new string(Module1.CStringText((ATL.CSimpleStringT*) cs));
 
     /// <summary>
     /// Writes into the caller's storage and returns the same pointer. Sub-second parts of the
@@ -51,7 +51,7 @@ namespace ECTBridge
       Betrag betrag = Betrag.AusCent(*(int*) ((nint) pNative + 4), *(int*) ((nint) pNative + 8));
       dauerbuchung.BruttoBetrag = betrag;
       dauerbuchung.Art = (Buchungsart) (*(int*) ((nint) pNative + 16));
-      string str = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 12)));
+      string str = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 12)));
       dauerbuchung.Beschreibung = str;
       dauerbuchung.Intervall = (Intervall) (*(int*) ((nint) pNative + 20));
       DateTime dateTime1 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 24));
@@ -61,17 +61,17 @@ namespace ECTBridge
       dauerbuchung.Buchungstag = *(int*) ((nint) pNative + 40);
       DateTime dateTime3 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 44));
       dauerbuchung.AusgefuehrtBis = dateTime3;
-      string str1 = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 52)));
+      string str1 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 52)));
       dauerbuchung.Konto = str1;
-      string str2 = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 60)));
+      string str2 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 60)));
       dauerbuchung.Belegnummer = str2;
-      string str3 = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 68)));
+      string str3 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 68)));
       dauerbuchung.Bestandskonto = str3;
-      string str4 = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 72)));
+      string str4 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 72)));
       dauerbuchung.Betrieb = str4;
       // Offset 64 lies between Belegnummer (60) and Bestandskonto (68). The read order here does
       // not follow the native layout.
-      string str5 = new string(Module1.CStringText((ATL.ix*) ((nint) pNative + 64)));
+      string str5 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 64)));
       dauerbuchung.Erweiterungen = ErweiterungStore.AusPipeFormat(str5);
       return dauerbuchung;
     }
@@ -265,16 +265,16 @@ namespace ECTBridge
       buchungsDocument.LaufendeBelegnrBank = *(int*) ((nint) b + 264);
       buchungsDocument.LaufendeBelegnrKasse = *(int*) ((nint) b + 268);
       buchungsDocument.Jahr = *(int*) ((nint) b + 240);
-      string str1 = new string(Module1.CStringText((ATL.ix*) ((nint) b + 244)));
+      string str1 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 244)));
       buchungsDocument.Waehrung = str1;
-      string str2 = new string(Module1.CStringText((ATL.ix*) ((nint) b + 248)));
+      string str2 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 248)));
       buchungsDocument.UrspruenglicheWaehrung = str2;
       buchungsDocument.GlobaleAfaGenauigkeit = (AfaGenauigkeit) (*(int*) ((nint) b + 252));
       buchungsDocument.DokumentVersion = *(int*) ((nint) b + 260);
       buchungsDocument.BackupNachfrageIntervallTage = *(int*) ((nint) b + 80440);
       DateTime dateTime = Module1.ZuDateTime((ATL.CTime*) ((nint) b + 80444));
       buchungsDocument.BackupNachfrageTermin = dateTime;
-      string str3 = new string(Module1.CStringText((ATL.ix*) ((nint) b + 256)));
+      string str3 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 256)));
       buchungsDocument.Erweiterungen = ErweiterungStore.AusPipeFormat(str3);
       // Sorting happens after the mapping is built. This is harmless because the mapping holds
       // object references, not list indexes.
