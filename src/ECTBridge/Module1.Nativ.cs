@@ -84,7 +84,7 @@ namespace ECTBridge
     internal static unsafe void UebernehmeAusEngine(CEasyCashDocBridge* b)
     {
       EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
-      BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((sr*) host);
+      BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) host);
       Module1.LeereZuordnung(host);
       for (int art = 0; art < 2; ++art)
       {
@@ -121,9 +121,9 @@ namespace ECTBridge
     {
       CEasyCashDocBridge* b = (CEasyCashDocBridge*) NativerHost.Allokiere(80456);
       EngineHost* host = (EngineHost*) NativerHost.Allokiere(12);
-      Module1.SetzeEngineDokument(Module1.AllokiereEngineDokument((sr*) host), new BuchungsDocument());
-      Module1.SetzeZuordnung(Module1.AllokiereZuordnung((sq*) ((nint) host + 4)), new Dictionary<IntPtr, Buchung>());
-      Module1.SetzeZeigerListe(Module1.AllokiereZeigerListe((sp*) ((nint) host + 8)), new List<IntPtr>());
+      Module1.SetzeEngineDokument(Module1.AllokiereEngineDokument((gcroot<BuchungsDocument>*) host), new BuchungsDocument());
+      Module1.SetzeZuordnung(Module1.AllokiereZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) host + 4)), new Dictionary<IntPtr, Buchung>());
+      Module1.SetzeZeigerListe(Module1.AllokiereZeigerListe((gcroot<List<IntPtr>>*) ((nint) host + 8)), new List<IntPtr>());
       *(int*) ((nint) b + 80452) = (int) host;
       return b;
     }
@@ -134,9 +134,9 @@ namespace ECTBridge
     internal static unsafe void GebeFrei(CEasyCashDocBridge* b)
     {
       EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
-      Module1.FreigebenEngineDokument((sr*) host);
-      Module1.FreigebenZuordnung((sq*) ((nint) host + 4));
-      Module1.FreigebenZeigerListe((sp*) ((nint) host + 8));
+      Module1.FreigebenEngineDokument((gcroot<BuchungsDocument>*) host);
+      Module1.FreigebenZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) host + 4));
+      Module1.FreigebenZeigerListe((gcroot<List<IntPtr>>*) ((nint) host + 8));
       *(int*) ((nint) b + 80452) = 0;
     }
   }

@@ -158,15 +158,15 @@ namespace ECTBridge
       return target1;
     }
 
-    internal static unsafe BuchungsDocument HoleDokument(EngineHost* b) => Module1.HoleEngineDokument((sr*) b);
+    internal static unsafe BuchungsDocument HoleDokument(EngineHost* b) => Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) b);
 
     /// <summary>
     /// Clears the dictionary and the pointer list together so they stay in step.
     /// </summary>
     internal static unsafe void LeereZuordnung(EngineHost* b)
     {
-      Module1.HoleZuordnung((sq*) ((nint) b + 4)).Clear();
-      Module1.HoleZeigerListe((sp*) ((nint) b + 8)).Clear();
+      Module1.HoleZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) b + 4)).Clear();
+      Module1.HoleZeigerListe((gcroot<List<IntPtr>>*) ((nint) b + 8)).Clear();
     }
 
     /// <summary>
@@ -176,13 +176,13 @@ namespace ECTBridge
     internal static unsafe void Zuordne(EngineHost* b, CBuchung* pNative, Buchung managed)
     {
       IntPtr key = new IntPtr((void*) pNative);
-      Module1.HoleZuordnungZumSchreiben((sq*) ((nint) b + 4))[key] = managed;
-      Module1.HoleZeigerListe((sp*) ((nint) b + 8)).Add(key);
+      Module1.HoleZuordnungZumSchreiben((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) b + 4))[key] = managed;
+      Module1.HoleZeigerListe((gcroot<List<IntPtr>>*) ((nint) b + 8)).Add(key);
     }
 
     internal static unsafe BuchungsDocument GetEngine(CEasyCashDocBridge* pBridge)
     {
-      return Module1.HoleEngineDokument((sr*) *(int*) ((nint) pBridge + 80452));
+      return Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) *(int*) ((nint) pBridge + 80452));
     }
 
     /// <summary>
@@ -225,7 +225,7 @@ namespace ECTBridge
       // The host slot is used without a null check here. FindManagedFor tolerates a zero slot, but
       // this path requires the host to exist.
       EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
-      BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((sr*) host);
+      BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) host);
       // The lists and the pointer mapping are cleared first, so repeated loads do not duplicate
       // bookings.
       buchungsDocument.Buchungen.Clear();
@@ -286,14 +286,14 @@ namespace ECTBridge
     /// from native memory.
     /// </summary>
     [SecuritySafeCritical]
-    internal static unsafe List<IntPtr> HoleZeigerListe(sp* b)
+    internal static unsafe List<IntPtr> HoleZeigerListe(gcroot<List<IntPtr>>* b)
     {
       return (List<IntPtr>) GCHandle.FromIntPtr(new IntPtr(*(int*) b)).Target;
     }
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe sp* SetzeZeigerListe(sp* b, List<IntPtr> t)
+    internal static unsafe gcroot<List<IntPtr>>* SetzeZeigerListe(gcroot<List<IntPtr>>* b, List<IntPtr> t)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
       handle.Target = (object) t;
@@ -302,7 +302,7 @@ namespace ECTBridge
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void FreigebenZeigerListe(sp* b)
+    internal static unsafe void FreigebenZeigerListe(gcroot<List<IntPtr>>* b)
     {
       // The slot is zeroed after freeing. A later Hole call on it fails, because
       // GCHandle.FromIntPtr rejects zero.
@@ -313,7 +313,7 @@ namespace ECTBridge
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe sp* AllokiereZeigerListe(sp* b)
+    internal static unsafe gcroot<List<IntPtr>>* AllokiereZeigerListe(gcroot<List<IntPtr>>* b)
     {
       // The handle starts with a null target, so the Hole methods return null until the matching
       // Setze method has run.
@@ -323,13 +323,13 @@ namespace ECTBridge
     }
 
     [SecuritySafeCritical]
-    internal static unsafe Dictionary<IntPtr, Buchung> HoleZuordnung(sq* b)
+    internal static unsafe Dictionary<IntPtr, Buchung> HoleZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b)
     {
       return (Dictionary<IntPtr, Buchung>) GCHandle.FromIntPtr(new IntPtr(*(int*) b)).Target;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe Dictionary<IntPtr, Buchung> HoleZuordnungZumSchreiben(sq* b)
+    internal static unsafe Dictionary<IntPtr, Buchung> HoleZuordnungZumSchreiben(gcroot<Dictionary<IntPtr, Buchung>>* b)
     {
       // Returns the same dictionary instance as HoleZuordnung; no copy is made.
       return (Dictionary<IntPtr, Buchung>) GCHandle.FromIntPtr(new IntPtr(*(int*) b)).Target;
@@ -337,7 +337,7 @@ namespace ECTBridge
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe sq* SetzeZuordnung(sq* b, Dictionary<IntPtr, Buchung> t)
+    internal static unsafe gcroot<Dictionary<IntPtr, Buchung>>* SetzeZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b, Dictionary<IntPtr, Buchung> t)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
       handle.Target = (object) t;
@@ -346,7 +346,7 @@ namespace ECTBridge
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void FreigebenZuordnung(sq* b)
+    internal static unsafe void FreigebenZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
       handle.Free();
@@ -355,7 +355,7 @@ namespace ECTBridge
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe sq* AllokiereZuordnung(sq* b)
+    internal static unsafe gcroot<Dictionary<IntPtr, Buchung>>* AllokiereZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b)
     {
       IntPtr num = (IntPtr) GCHandle.Alloc((object) null);
       *(int*) b = (int) num.ToPointer();
@@ -363,14 +363,14 @@ namespace ECTBridge
     }
 
     [SecuritySafeCritical]
-    internal static unsafe BuchungsDocument HoleEngineDokument(sr* b)
+    internal static unsafe BuchungsDocument HoleEngineDokument(gcroot<BuchungsDocument>* b)
     {
       return (BuchungsDocument) GCHandle.FromIntPtr(new IntPtr(*(int*) b)).Target;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe sr* SetzeEngineDokument(sr* b, BuchungsDocument t)
+    internal static unsafe gcroot<BuchungsDocument>* SetzeEngineDokument(gcroot<BuchungsDocument>* b, BuchungsDocument t)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
       handle.Target = (object) t;
@@ -379,7 +379,7 @@ namespace ECTBridge
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void FreigebenEngineDokument(sr* b)
+    internal static unsafe void FreigebenEngineDokument(gcroot<BuchungsDocument>* b)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
       handle.Free();
@@ -388,7 +388,7 @@ namespace ECTBridge
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe sr* AllokiereEngineDokument(sr* b)
+    internal static unsafe gcroot<BuchungsDocument>* AllokiereEngineDokument(gcroot<BuchungsDocument>* b)
     {
       IntPtr num = (IntPtr) GCHandle.Alloc((object) null);
       *(int*) b = (int) num.ToPointer();
@@ -474,7 +474,7 @@ namespace ECTBridge
     {
       IntPtr key = new IntPtr((void*) pNative);
       Buchung managed = null;
-      Dictionary<IntPtr, Buchung> dictionary = Module1.HoleZuordnung((sq*) ((nint) b + 4));
+      Dictionary<IntPtr, Buchung> dictionary = Module1.HoleZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) b + 4));
       return dictionary.TryGetValue(key, out managed) ? managed : (Buchung) null;
     }
 

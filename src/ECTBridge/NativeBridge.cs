@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ECTEngine;
 using ECTViews.Journal;
 
@@ -29,7 +30,7 @@ namespace ECTBridge
       CEasyCashDocBridge* b = (CEasyCashDocBridge*) pBridge;
       EngineHost* host = (EngineHost*) b->m_pDoc;
       Buchung buchung = Module1.HoleDokument(host).Buchungen[idx];
-      foreach (IntPtr pNative in Module1.HoleZeigerListe((sp*) ((nint) host + 8)))
+      foreach (IntPtr pNative in Module1.HoleZeigerListe((gcroot<List<IntPtr>>*) ((nint) host + 8)))
       {
         if (Module1.FindeManaged(host, (CBuchung*) pNative) != buchung)
           continue;

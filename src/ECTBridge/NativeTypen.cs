@@ -11,25 +11,18 @@ internal struct CEasyCashDocBridge
 }
 
 /// <summary>
-/// Three GCHandle slots of 32 bits: the engine document (sr), the map from native to managed
-/// bookings (sq) and the list of mapped native pointers (sp).
+/// Three gcroot slots: the engine document, the map from native to managed bookings and the list of
+/// mapped native pointers.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 12)]
 internal struct EngineHost
 {
 }
 
+/// <summary>
+/// A GCHandle to a T, kept in native memory as a 32-bit int.
+/// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct sr
-{
-}
-
-[StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct sq
-{
-}
-
-[StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct sp
+internal struct gcroot<T>
 {
 }
