@@ -30,13 +30,7 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe ATL.CTime* ZuCTime(ATL.CTime* b, DateTime dt)
     {
-      int second = dt.Second;
-      int minute = dt.Minute;
-      int hour = dt.Hour;
-      int day = dt.Day;
-      int month = dt.Month;
-      int year = dt.Year;
-      Module1.KonstruiereCTime(b, year, month, day, hour, minute, second, -1);
+      Module1.KonstruiereCTime(b, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, -1);
       return b;
     }
 
@@ -44,35 +38,35 @@ namespace ECTBridge
     {
       // A null native booking maps to null instead of an empty object.
       if (pNative == null)
-        return (Dauerbuchung) null;
+        return null;
       Dauerbuchung dauerbuchung = new Dauerbuchung();
       // The second value is a tax rate scaled by 1000. The self-test relies on this:
       // AusCent(11900, 19000) gives InCent 11900 and NettoInCent 10000.
       Betrag betrag = Betrag.AusCent(*(int*) ((nint) pNative + 4), *(int*) ((nint) pNative + 8));
       dauerbuchung.BruttoBetrag = betrag;
       dauerbuchung.Art = (Buchungsart) (*(int*) ((nint) pNative + 16));
-      string str = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 12)));
-      dauerbuchung.Beschreibung = str;
+      string beschreibung = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 12)));
+      dauerbuchung.Beschreibung = beschreibung;
       dauerbuchung.Intervall = (Intervall) (*(int*) ((nint) pNative + 20));
-      DateTime dateTime1 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 24));
-      dauerbuchung.VonDatum = dateTime1;
-      DateTime dateTime2 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 32));
-      dauerbuchung.BisDatum = dateTime2;
+      DateTime vonDatum = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 24));
+      dauerbuchung.VonDatum = vonDatum;
+      DateTime bisDatum = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 32));
+      dauerbuchung.BisDatum = bisDatum;
       dauerbuchung.Buchungstag = *(int*) ((nint) pNative + 40);
-      DateTime dateTime3 = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 44));
-      dauerbuchung.AusgefuehrtBis = dateTime3;
-      string str1 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 52)));
-      dauerbuchung.Konto = str1;
-      string str2 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 60)));
-      dauerbuchung.Belegnummer = str2;
-      string str3 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 68)));
-      dauerbuchung.Bestandskonto = str3;
-      string str4 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 72)));
-      dauerbuchung.Betrieb = str4;
+      DateTime ausgefuehrtBis = Module1.ZuDateTime((ATL.CTime*) ((nint) pNative + 44));
+      dauerbuchung.AusgefuehrtBis = ausgefuehrtBis;
+      string konto = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 52)));
+      dauerbuchung.Konto = konto;
+      string belegnummer = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 60)));
+      dauerbuchung.Belegnummer = belegnummer;
+      string bestandskonto = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 68)));
+      dauerbuchung.Bestandskonto = bestandskonto;
+      string betrieb = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 72)));
+      dauerbuchung.Betrieb = betrieb;
       // Offset 64 lies between Belegnummer (60) and Bestandskonto (68). The read order here does
       // not follow the native layout.
-      string str5 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 64)));
-      dauerbuchung.Erweiterungen = ErweiterungStore.AusPipeFormat(str5);
+      string erweiterungen = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) pNative + 64)));
+      dauerbuchung.Erweiterungen = ErweiterungStore.AusPipeFormat(erweiterungen);
       return dauerbuchung;
     }
 
@@ -110,52 +104,52 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe CBuchung* ListeZuNativ(IEnumerable<Buchung> quelle)
     {
-      CBuchung* cbuchungPtr1 = (CBuchung*) null;
-      CBuchung* cbuchungPtr2 = (CBuchung*) null;
+      CBuchung* kopf = null;
+      CBuchung* letzte = null;
       using (IEnumerator<Buchung> enumerator = quelle.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
-          CBuchung* target = Module1.ZuNativ(enumerator.Current);
-          if (cbuchungPtr1 == null)
+          CBuchung* knoten = Module1.ZuNativ(enumerator.Current);
+          if (kopf == null)
           {
-            cbuchungPtr1 = target;
-            cbuchungPtr2 = target;
+            kopf = knoten;
+            letzte = knoten;
           }
           else
           {
-            *(int*) ((nint) cbuchungPtr2 + 36) = (int) target;
-            cbuchungPtr2 = target;
+            *(int*) ((nint) letzte + 36) = (int) knoten;
+            letzte = knoten;
           }
         }
       }
-      return cbuchungPtr1;
+      return kopf;
     }
 
     internal static unsafe CDauerbuchung* ListeZuNativ(List<Dauerbuchung> quelle)
     {
-      CDauerbuchung* target1 = (CDauerbuchung*) null;
-      CDauerbuchung* cdauerbuchungPtr = (CDauerbuchung*) null;
+      CDauerbuchung* kopf = null;
+      CDauerbuchung* letzte = null;
       List<Dauerbuchung>.Enumerator enumerator = quelle.GetEnumerator();
       if (enumerator.MoveNext())
       {
         do
         {
-          CDauerbuchung* target2 = Module1.ZuNativ(enumerator.Current);
-          if (target1 == null)
+          CDauerbuchung* knoten = Module1.ZuNativ(enumerator.Current);
+          if (kopf == null)
           {
-            target1 = target2;
-            cdauerbuchungPtr = target2;
+            kopf = knoten;
+            letzte = knoten;
           }
           else
           {
-            *(int*) ((nint) cdauerbuchungPtr + 56) = (int) target2;
-            cdauerbuchungPtr = target2;
+            *(int*) ((nint) letzte + 56) = (int) knoten;
+            letzte = knoten;
           }
         }
         while (enumerator.MoveNext());
       }
-      return target1;
+      return kopf;
     }
 
     internal static unsafe BuchungsDocument HoleDokument(EngineHost* b) => Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) b);
@@ -233,29 +227,29 @@ namespace ECTBridge
       Module1.LeereZuordnung(host);
       // Income and expense bookings come from separate native lists but share one engine list.
       // Their Art is set by which list they came from.
-      CBuchung* buchung1 = (CBuchung*) *(int*) ((nint) b + 216);
-      if (buchung1 != null)
+      CBuchung* einnahme = (CBuchung*) *(int*) ((nint) b + 216);
+      if (einnahme != null)
       {
         do
         {
-          Buchung nativeInfo = Module1.ZuManaged(buchung1, Buchungsart.Einnahme);
-          buchungsDocument.Buchungen.Add(nativeInfo);
-          Module1.Zuordne(host, buchung1, nativeInfo);
-          buchung1 = (CBuchung*) *(int*) ((nint) buchung1 + 36);
+          Buchung managed = Module1.ZuManaged(einnahme, Buchungsart.Einnahme);
+          buchungsDocument.Buchungen.Add(managed);
+          Module1.Zuordne(host, einnahme, managed);
+          einnahme = (CBuchung*) *(int*) ((nint) einnahme + 36);
         }
-        while (buchung1 != null);
+        while (einnahme != null);
       }
-      CBuchung* buchung2 = (CBuchung*) *(int*) ((nint) b + 220);
-      if (buchung2 != null)
+      CBuchung* ausgabe = (CBuchung*) *(int*) ((nint) b + 220);
+      if (ausgabe != null)
       {
         do
         {
-          Buchung nativeInfo = Module1.ZuManaged(buchung2, Buchungsart.Ausgabe);
-          buchungsDocument.Buchungen.Add(nativeInfo);
-          Module1.Zuordne(host, buchung2, nativeInfo);
-          buchung2 = (CBuchung*) *(int*) ((nint) buchung2 + 36);
+          Buchung managed = Module1.ZuManaged(ausgabe, Buchungsart.Ausgabe);
+          buchungsDocument.Buchungen.Add(managed);
+          Module1.Zuordne(host, ausgabe, managed);
+          ausgabe = (CBuchung*) *(int*) ((nint) ausgabe + 36);
         }
-        while (buchung2 != null);
+        while (ausgabe != null);
       }
       List<Dauerbuchung> dauerbuchungen = buchungsDocument.Dauerbuchungen;
       Module1.ListeAusNativ((CDauerbuchung*) *(int*) ((nint) b + 228), dauerbuchungen);
@@ -265,17 +259,17 @@ namespace ECTBridge
       buchungsDocument.LaufendeBelegnrBank = *(int*) ((nint) b + 264);
       buchungsDocument.LaufendeBelegnrKasse = *(int*) ((nint) b + 268);
       buchungsDocument.Jahr = *(int*) ((nint) b + 240);
-      string str1 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 244)));
-      buchungsDocument.Waehrung = str1;
-      string str2 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 248)));
-      buchungsDocument.UrspruenglicheWaehrung = str2;
+      string waehrung = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 244)));
+      buchungsDocument.Waehrung = waehrung;
+      string urspruenglicheWaehrung = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 248)));
+      buchungsDocument.UrspruenglicheWaehrung = urspruenglicheWaehrung;
       buchungsDocument.GlobaleAfaGenauigkeit = (AfaGenauigkeit) (*(int*) ((nint) b + 252));
       buchungsDocument.DokumentVersion = *(int*) ((nint) b + 260);
       buchungsDocument.BackupNachfrageIntervallTage = *(int*) ((nint) b + 80440);
-      DateTime dateTime = Module1.ZuDateTime((ATL.CTime*) ((nint) b + 80444));
-      buchungsDocument.BackupNachfrageTermin = dateTime;
-      string str3 = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 256)));
-      buchungsDocument.Erweiterungen = ErweiterungStore.AusPipeFormat(str3);
+      DateTime backupNachfrageTermin = Module1.ZuDateTime((ATL.CTime*) ((nint) b + 80444));
+      buchungsDocument.BackupNachfrageTermin = backupNachfrageTermin;
+      string erweiterungen = new string(Module1.CStringText((ATL.CSimpleStringT*) ((nint) b + 256)));
+      buchungsDocument.Erweiterungen = ErweiterungStore.AusPipeFormat(erweiterungen);
       // Sorting happens after the mapping is built. This is harmless because the mapping holds
       // object references, not list indexes.
       buchungsDocument.Sort();
@@ -296,7 +290,7 @@ namespace ECTBridge
     internal static unsafe gcroot<List<IntPtr>>* SetzeZeigerListe(gcroot<List<IntPtr>>* b, List<IntPtr> t)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
-      handle.Target = (object) t;
+      handle.Target = t;
       return b;
     }
 
@@ -317,7 +311,7 @@ namespace ECTBridge
     {
       // The handle starts with a null target, so the Hole methods return null until the matching
       // Setze method has run.
-      IntPtr num = (IntPtr) GCHandle.Alloc((object) null);
+      IntPtr num = (IntPtr) GCHandle.Alloc(null);
       *(int*) b = (int) num.ToPointer();
       return b;
     }
@@ -340,7 +334,7 @@ namespace ECTBridge
     internal static unsafe gcroot<Dictionary<IntPtr, Buchung>>* SetzeZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b, Dictionary<IntPtr, Buchung> t)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
-      handle.Target = (object) t;
+      handle.Target = t;
       return b;
     }
 
@@ -357,7 +351,7 @@ namespace ECTBridge
     [DebuggerStepThrough]
     internal static unsafe gcroot<Dictionary<IntPtr, Buchung>>* AllokiereZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b)
     {
-      IntPtr num = (IntPtr) GCHandle.Alloc((object) null);
+      IntPtr num = (IntPtr) GCHandle.Alloc(null);
       *(int*) b = (int) num.ToPointer();
       return b;
     }
@@ -373,7 +367,7 @@ namespace ECTBridge
     internal static unsafe gcroot<BuchungsDocument>* SetzeEngineDokument(gcroot<BuchungsDocument>* b, BuchungsDocument t)
     {
       GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*) b));
-      handle.Target = (object) t;
+      handle.Target = t;
       return b;
     }
 
@@ -390,7 +384,7 @@ namespace ECTBridge
     [DebuggerStepThrough]
     internal static unsafe gcroot<BuchungsDocument>* AllokiereEngineDokument(gcroot<BuchungsDocument>* b)
     {
-      IntPtr num = (IntPtr) GCHandle.Alloc((object) null);
+      IntPtr num = (IntPtr) GCHandle.Alloc(null);
       *(int*) b = (int) num.ToPointer();
       return b;
     }
@@ -410,8 +404,8 @@ namespace ECTBridge
         // The pipe format is the extension name followed by Key=Value pairs, ending in a double
         // pipe.
         ErweiterungStore erweiterungStore = ErweiterungStore.AusPipeFormat("TestDLL|Key1=Wert1|Key2=Wert2||");
-        string str = "Wert1";
-        if (erweiterungStore.Hole("TestDLL", "Key1", "") != str)
+        string erwartet = "Wert1";
+        if (erweiterungStore.Hole("TestDLL", "Key1", "") != erwartet)
           return 3;
         if (!erweiterungStore.ZuPipeFormat().Contains("Key1=Wert1"))
           return 4;
@@ -423,7 +417,7 @@ namespace ECTBridge
         buchung.BruttoBetrag = bruttoBetrag;
         DateTime dateTime = new DateTime(2024, 3, 15);
         buchung.Datum = dateTime;
-        buchung.Konto = "ErlÃ¶se";
+        buchung.Konto = "Erlöse";
         buchungsDocument.Buchungen.Add(buchung);
         // The income total is gross, so a single 119000-cent booking sums to 119000.
         if (buchungsDocument.EinnahmenSumme(0, "") != 119000L)
@@ -460,7 +454,7 @@ namespace ECTBridge
           Guid uuid = b.Uuid;
           if (eng.Buchungen[num].Uuid == uuid)
             return num;
-          checked { ++num; }
+          ++num;
         }
         while (num < eng.Buchungen.Count);
       }
@@ -474,8 +468,8 @@ namespace ECTBridge
     {
       IntPtr key = new IntPtr((void*) pNative);
       Buchung managed = null;
-      Dictionary<IntPtr, Buchung> dictionary = Module1.HoleZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) b + 4));
-      return dictionary.TryGetValue(key, out managed) ? managed : (Buchung) null;
+      Dictionary<IntPtr, Buchung> zuordnung = Module1.HoleZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) b + 4));
+      return zuordnung.TryGetValue(key, out managed) ? managed : null;
     }
 
     /// <summary>
@@ -485,11 +479,11 @@ namespace ECTBridge
     {
       if (pBridge != null && pNative != null)
       {
-        uint unmanagedPointer = (uint) *(int*) ((nint) pBridge + 80452);
-        if (unmanagedPointer != 0U)
-          return Module1.FindeManaged((EngineHost*) unmanagedPointer, pNative);
+        uint host = (uint) *(int*) ((nint) pBridge + 80452);
+        if (host != 0U)
+          return Module1.FindeManaged((EngineHost*) host, pNative);
       }
-      return (Buchung) null;
+      return null;
     }
 
     internal static unsafe List<string> StringListe(sbyte** pArray, int nCount)
@@ -505,7 +499,7 @@ namespace ECTBridge
             stringList.Add(new string(text));
           else
             stringList.Add(string.Empty);
-          checked { ++index; }
+          ++index;
         }
         while (index < nCount);
       }
@@ -527,7 +521,7 @@ namespace ECTBridge
           if (pArray != null)
             num = pArray[index];
           intList.Add(num);
-          checked { ++index; }
+          ++index;
         }
         while (index < nCount);
       }
@@ -544,8 +538,8 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe int ECT_HoleEinstellungBool(sbyte* key, int defaultValue)
     {
-      bool defaultValue1 = defaultValue != 0;
-      return !Einstellungen.HoleBool(new string(key), defaultValue1) ? 0 : 1;
+      bool standardwert = defaultValue != 0;
+      return !Einstellungen.HoleBool(new string(key), standardwert) ? 0 : 1;
     }
 
     internal static unsafe void ECT_SpeichereEinstellungInt(sbyte* key, int value)
@@ -560,8 +554,8 @@ namespace ECTBridge
     {
       if (key == null)
         return;
-      bool flag = value != 0;
-      Einstellungen.Speichere(new string(key), flag);
+      bool wert = value != 0;
+      Einstellungen.Speichere(new string(key), wert);
     }
 
     internal static int ECT_AnzahlEinnahmenKonten() => Einstellungen.EinnahmenKonten.Count;
@@ -590,8 +584,8 @@ namespace ECTBridge
       IReadOnlyDictionary<int, decimal> saldo = bestandskonto.Saldo;
       if (!saldo.ContainsKey(jahr))
         return 0;
-      decimal num = saldo[jahr];
-      *centOut = (int) (double) Math.Round(num * 100m, MidpointRounding.AwayFromZero);
+      decimal betrag = saldo[jahr];
+      *centOut = (int) (double) Math.Round(betrag * 100m, MidpointRounding.AwayFromZero);
       return 1;
     }
   }
