@@ -15,7 +15,7 @@ internal class JournalEventHandler
     {
       // The booking is looked up by the document's own index lookup; a booking not in the document
       // gives a negative index and nothing opens.
-      idx = ECTBridge.NativeBridge.FindeBuchungIndex(ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->@m_pDoc), b);
+      idx = ECTBridge.NativeBridge.FindeBuchungIndex(ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->m_pDoc), b);
       if (idx >= 0)
       {
         if (ECTBridge.NativeBridge.ECT_ShowBuchungBearbeitenDialog((void*)ptr_doc, idx, hWndParent) != 0)
@@ -27,11 +27,11 @@ internal class JournalEventHandler
       }
       // Keeps this handler alive until the native dialog has returned, since only raw pointers
       // taken from its fields are in use.
-      System.GC.KeepAlive((object)this);
+      System.GC.KeepAlive(this);
     }
     else
     {
-      System.GC.KeepAlive((object)this);
+      System.GC.KeepAlive(this);
     }
   }
   public unsafe void OnKopieren (ECTEngine.Buchung b)
@@ -40,17 +40,15 @@ internal class JournalEventHandler
     ECTEngine.Buchung buchungNeu;
     ECTEngine.BuchungsDocument doc;
     System.Int32 idx2;
-    System.Guid val3;
     System.Int32 idx;
     HWND__* hWndParent = (HWND__*)m_hwnd.ToPointer();
     if ((ptr_doc != null) && (b != null))
     {
-      doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->@m_pDoc);
+      doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->m_pDoc);
       buchungNeu = b.Clone();
       // A fresh Guid gives the copy its own identity, so the later index lookup can tell it apart
       // from the original.
-      val3 = System.Guid.NewGuid();
-      buchungNeu.Uuid = val3;
+      buchungNeu.Uuid = System.Guid.NewGuid();
       // The copy is added and the document marked changed before the dialog opens, because the
       // dialog edits by index into the list.
       doc.Buchungen.Add(buchungNeu);
@@ -71,11 +69,11 @@ internal class JournalEventHandler
         }
         ECTBridge.NativeBridge.DokumentGeaendert(ptr_doc);
       }
-      System.GC.KeepAlive((object)this);
+      System.GC.KeepAlive(this);
     }
     else
     {
-      System.GC.KeepAlive((object)this);
+      System.GC.KeepAlive(this);
     }
   }
   public unsafe void OnKopierenMitNeuerBelegnummer (ECTEngine.Buchung b)
@@ -86,26 +84,20 @@ internal class JournalEventHandler
     System.Int32 idx2;
     System.String belegnr;
     System.Int32 idx;
-    System.Guid val3;
     HWND__* hWndParent = (HWND__*)m_hwnd.ToPointer();
     if ((ptr_doc != null) && (b != null))
     {
-      doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->@m_pDoc);
+      doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->m_pDoc);
       buchungNeu = b.Clone();
-      val3 = System.Guid.NewGuid();
-      buchungNeu.Uuid = val3;
+      buchungNeu.Uuid = System.Guid.NewGuid();
       // Every booking type other than Einnahme takes the running expense number.
       if (buchungNeu.Art == ECTEngine.Buchungsart.Einnahme)
       {
-        System.Int32 temp7;
-        temp7 = doc.LaufendeBelegnrEinnahmen;
-        belegnr = temp7.ToString();
+        belegnr = doc.LaufendeBelegnrEinnahmen.ToString();
       }
       else
       {
-        System.Int32 temp6;
-        temp6 = doc.LaufendeBelegnrAusgaben;
-        belegnr = temp6.ToString();
+        belegnr = doc.LaufendeBelegnrAusgaben.ToString();
       }
       buchungNeu.Belegnummer = belegnr;
       doc.Buchungen.Add(buchungNeu);
@@ -124,11 +116,11 @@ internal class JournalEventHandler
         }
         ECTBridge.NativeBridge.DokumentGeaendert(ptr_doc);
       }
-      System.GC.KeepAlive((object)this);
+      System.GC.KeepAlive(this);
     }
     else
     {
-      System.GC.KeepAlive((object)this);
+      System.GC.KeepAlive(this);
     }
   }
   public JournalEventHandler ()

@@ -16,17 +16,17 @@ namespace ECTBridge
       if (ptr_doc != null)
       {
         // Uses plain list IndexOf, so the match depends on how Buchung defines equality.
-        idx = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->@m_pDoc).Buchungen.IndexOf(b);
+        idx = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->m_pDoc).Buchungen.IndexOf(b);
         if (idx >= 0)
         {
           ECTBridge.NativeBridge.ECT_ShowBuchungBearbeitenDialog((void*)ptr_doc, idx, hWndParent);
           ECTViews.Journal.JournalHost.AktualisiereOffenesJournal(null);
         }
-        System.GC.KeepAlive((object)this);
+        System.GC.KeepAlive(this);
       }
       else
       {
-        System.GC.KeepAlive((object)this);
+        System.GC.KeepAlive(this);
       }
     }
     public unsafe void OnKopieren (ECTEngine.Buchung b)
@@ -38,7 +38,7 @@ namespace ECTBridge
       HWND__* hWndParent = (HWND__*)m_hwnd.ToPointer();
       if (ptr_doc != null)
       {
-        doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->@m_pDoc);
+        doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->m_pDoc);
         // The copy keeps the original's Uuid and stays in the document even when the dialog is
         // cancelled.
         buchungNeu = b.Clone();
@@ -48,11 +48,11 @@ namespace ECTBridge
         ECTBridge.NativeBridge.ECT_ShowBuchungBearbeitenDialog((void*)ptr_doc, idx, hWndParent);
         // Only the open journal refreshes here, and it does so even after a cancelled dialog.
         ECTViews.Journal.JournalHost.AktualisiereOffenesJournal(null);
-        System.GC.KeepAlive((object)this);
+        System.GC.KeepAlive(this);
       }
       else
       {
-        System.GC.KeepAlive((object)this);
+        System.GC.KeepAlive(this);
       }
     }
     public unsafe void OnKopierenMitNeuerBelegnummer (ECTEngine.Buchung b)
@@ -65,21 +65,17 @@ namespace ECTBridge
       HWND__* hWndParent = (HWND__*)m_hwnd.ToPointer();
       if (ptr_doc != null)
       {
-        doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->@m_pDoc);
+        doc = ECTBridge.NativeBridge.GetBuchungsDocument(ptr_doc->m_pDoc);
         buchungNeu = b.Clone();
         if (buchungNeu.Art == ECTEngine.Buchungsart.Einnahme)
         {
-          System.Int32 temp7;
           // The running number is read but not advanced here, so two copies in a row get the same
           // Belegnummer.
-          temp7 = doc.LaufendeBelegnrEinnahmen;
-          belegnr = temp7.ToString();
+          belegnr = doc.LaufendeBelegnrEinnahmen.ToString();
         }
         else
         {
-          System.Int32 temp6;
-          temp6 = doc.LaufendeBelegnrAusgaben;
-          belegnr = temp6.ToString();
+          belegnr = doc.LaufendeBelegnrAusgaben.ToString();
         }
         buchungNeu.Belegnummer = belegnr;
         doc.Buchungen.Add(buchungNeu);
@@ -87,11 +83,11 @@ namespace ECTBridge
         ECTBridge.NativeBridge.DokumentGeaendert(ptr_doc);
         ECTBridge.NativeBridge.ECT_ShowBuchungBearbeitenDialog((void*)ptr_doc, idx, hWndParent);
         ECTViews.Journal.JournalHost.AktualisiereOffenesJournal(null);
-        System.GC.KeepAlive((object)this);
+        System.GC.KeepAlive(this);
       }
       else
       {
-        System.GC.KeepAlive((object)this);
+        System.GC.KeepAlive(this);
       }
     }
     public JournalEventHandler ()
