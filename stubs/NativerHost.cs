@@ -44,7 +44,8 @@ internal static unsafe class NativerHost
   // Line name, list head in the document, offset of the next link, node size and fields.
   private static readonly (string Name, int Kopf, int Naechste, int Groesse, (string Name, int Offset, char Art)[] Felder)[] Listen =
   {
-    ("Einnahme", 216, 36, 52, Buchungsfelder), ("Ausgabe", 220, 36, 52, Buchungsfelder), ("Dauerbuchung", 228, 56, 76, Dauerbuchungsfelder),
+    ("Einnahme", 216, 36, sizeof(CBuchung), Buchungsfelder), ("Ausgabe", 220, 36, sizeof(CBuchung), Buchungsfelder),
+    ("Dauerbuchung", 228, 56, sizeof(CDauerbuchung), Dauerbuchungsfelder),
   };
 
   [DllImport("libc")]

@@ -39,7 +39,7 @@ namespace ECTBridge
 
     internal static unsafe CBuchung* ZuNativ(Buchung b)
     {
-      CBuchung* pNative = (CBuchung*) NativerHost.Allokiere(52);
+      CBuchung* pNative = (CBuchung*) NativerHost.Allokiere(sizeof(CBuchung));
       *(int*) ((nint) pNative + 4) = (int) b.BruttoBetrag.InCent;
       *(int*) ((nint) pNative + 8) = b.BruttoBetrag.MwStSatz;
       NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 12), b.Beschreibung);
@@ -58,7 +58,7 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe CDauerbuchung* ZuNativ(Dauerbuchung b)
     {
-      CDauerbuchung* pNative = (CDauerbuchung*) NativerHost.Allokiere(76);
+      CDauerbuchung* pNative = (CDauerbuchung*) NativerHost.Allokiere(sizeof(CDauerbuchung));
       *(int*) ((nint) pNative + 4) = (int) b.BruttoBetrag.InCent;
       *(int*) ((nint) pNative + 8) = b.BruttoBetrag.MwStSatz;
       NativerHost.SetzeCString((ATL.CStringT*) ((nint) pNative + 12), b.Beschreibung);
@@ -83,7 +83,7 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe void UebernehmeAusEngine(CEasyCashDocBridge* b)
     {
-      EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
+      EngineHost* host = (EngineHost*) b->m_pDoc;
       BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) host);
       Module1.LeereZuordnung(host);
       for (int art = 0; art < 2; ++art)
@@ -119,12 +119,12 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe CEasyCashDocBridge* ErzeugeBridge()
     {
-      CEasyCashDocBridge* b = (CEasyCashDocBridge*) NativerHost.Allokiere(80456);
-      EngineHost* host = (EngineHost*) NativerHost.Allokiere(12);
+      CEasyCashDocBridge* b = (CEasyCashDocBridge*) NativerHost.Allokiere(sizeof(CEasyCashDocBridge));
+      EngineHost* host = (EngineHost*) NativerHost.Allokiere(sizeof(EngineHost));
       Module1.SetzeEngineDokument(Module1.AllokiereEngineDokument((gcroot<BuchungsDocument>*) host), new BuchungsDocument());
       Module1.SetzeZuordnung(Module1.AllokiereZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) host + 4)), new Dictionary<IntPtr, Buchung>());
       Module1.SetzeZeigerListe(Module1.AllokiereZeigerListe((gcroot<List<IntPtr>>*) ((nint) host + 8)), new List<IntPtr>());
-      *(int*) ((nint) b + 80452) = (int) host;
+      b->m_pDoc = (int) host;
       return b;
     }
 
@@ -133,11 +133,11 @@ namespace ECTBridge
     /// </summary>
     internal static unsafe void GebeFrei(CEasyCashDocBridge* b)
     {
-      EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
+      EngineHost* host = (EngineHost*) b->m_pDoc;
       Module1.FreigebenEngineDokument((gcroot<BuchungsDocument>*) host);
       Module1.FreigebenZuordnung((gcroot<Dictionary<IntPtr, Buchung>>*) ((nint) host + 4));
       Module1.FreigebenZeigerListe((gcroot<List<IntPtr>>*) ((nint) host + 8));
-      *(int*) ((nint) b + 80452) = 0;
+      b->m_pDoc = 0;
     }
   }
 }

@@ -176,7 +176,7 @@ namespace ECTBridge
 
     internal static unsafe BuchungsDocument GetEngine(CEasyCashDocBridge* pBridge)
     {
-      return Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) *(int*) ((nint) pBridge + 80452));
+      return Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) pBridge->m_pDoc);
     }
 
     /// <summary>
@@ -218,7 +218,7 @@ namespace ECTBridge
     {
       // The host slot is used without a null check here. FindManagedFor tolerates a zero slot, but
       // this path requires the host to exist.
-      EngineHost* host = (EngineHost*) *(int*) ((nint) b + 80452);
+      EngineHost* host = (EngineHost*) b->m_pDoc;
       BuchungsDocument buchungsDocument = Module1.HoleEngineDokument((gcroot<BuchungsDocument>*) host);
       // The lists and the pointer mapping are cleared first, so repeated loads do not duplicate
       // bookings.
@@ -479,7 +479,7 @@ namespace ECTBridge
     {
       if (pBridge != null && pNative != null)
       {
-        uint host = (uint) *(int*) ((nint) pBridge + 80452);
+        uint host = (uint) pBridge->m_pDoc;
         if (host != 0U)
           return Module1.FindeManaged((EngineHost*) host, pNative);
       }
