@@ -11,16 +11,16 @@ namespace ECTBridge
   internal static partial class Module1
   {
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe sbyte* CStringText(ATL.CSimpleStringT* p0) => NativerHost.CStringText(p0);
+    internal static unsafe sbyte* CStringText(ATL.CSimpleStringT* cs) => NativerHost.CStringText(cs);
 
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe int BasisOnNewDocument(CEasyCashDoc* p0) => NativerHost.OnNewDocument(p0);
+    internal static unsafe int BasisOnNewDocument(CEasyCashDoc* doc) => NativerHost.OnNewDocument(doc);
 
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe void BasisSerialize(CEasyCashDoc* p0, CArchive* p1) => NativerHost.Serialize(p0, p1);
+    internal static unsafe void BasisSerialize(CEasyCashDoc* doc, CArchive* ar) => NativerHost.Serialize(doc, ar);
 
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe int BasisOnSaveDocument(CEasyCashDoc* p0, sbyte* p1) => NativerHost.OnSaveDocument(p0, p1);
+    internal static unsafe int BasisOnSaveDocument(CEasyCashDoc* doc, sbyte* lpszPathName) => NativerHost.OnSaveDocument(doc, lpszPathName);
 
     internal static unsafe string StringAusCString(ATL.CStringT* cs) => new string(Module1.CStringText((ATL.CSimpleStringT*) cs));
 
@@ -311,8 +311,8 @@ namespace ECTBridge
     {
       // The handle starts with a null target, so the Hole methods return null until the matching
       // Setze method has run.
-      IntPtr num = (IntPtr) GCHandle.Alloc(null);
-      *(int*) b = (int) num.ToPointer();
+      IntPtr handle = (IntPtr) GCHandle.Alloc(null);
+      *(int*) b = (int) handle.ToPointer();
       return b;
     }
 
@@ -351,8 +351,8 @@ namespace ECTBridge
     [DebuggerStepThrough]
     internal static unsafe gcroot<Dictionary<IntPtr, Buchung>>* AllokiereZuordnung(gcroot<Dictionary<IntPtr, Buchung>>* b)
     {
-      IntPtr num = (IntPtr) GCHandle.Alloc(null);
-      *(int*) b = (int) num.ToPointer();
+      IntPtr handle = (IntPtr) GCHandle.Alloc(null);
+      *(int*) b = (int) handle.ToPointer();
       return b;
     }
 
@@ -384,8 +384,8 @@ namespace ECTBridge
     [DebuggerStepThrough]
     internal static unsafe gcroot<BuchungsDocument>* AllokiereEngineDokument(gcroot<BuchungsDocument>* b)
     {
-      IntPtr num = (IntPtr) GCHandle.Alloc(null);
-      *(int*) b = (int) num.ToPointer();
+      IntPtr handle = (IntPtr) GCHandle.Alloc(null);
+      *(int*) b = (int) handle.ToPointer();
       return b;
     }
 
@@ -446,17 +446,17 @@ namespace ECTBridge
       if (index >= 0)
         return index;
       // When Equals finds no match, falls back to the first booking with the same Uuid.
-      int num = 0;
-      if (num < eng.Buchungen.Count)
+      int i = 0;
+      if (i < eng.Buchungen.Count)
       {
         do
         {
           Guid uuid = b.Uuid;
-          if (eng.Buchungen[num].Uuid == uuid)
-            return num;
-          ++num;
+          if (eng.Buchungen[i].Uuid == uuid)
+            return i;
+          ++i;
         }
-        while (num < eng.Buchungen.Count);
+        while (i < eng.Buchungen.Count);
       }
       return -1;
     }
@@ -517,10 +517,10 @@ namespace ECTBridge
       {
         do
         {
-          int num = 0;
+          int wert = 0;
           if (pArray != null)
-            num = pArray[index];
-          intList.Add(num);
+            wert = pArray[index];
+          intList.Add(wert);
           ++index;
         }
         while (index < nCount);
